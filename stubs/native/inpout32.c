@@ -65,20 +65,22 @@ static void load_keys(void)
     }
 }
 
-static void store(void)
+/* Keeps the written bytes under `name`. */
+static void put(const char *name)
 {
-    struct smc_key *entry = find(key, 1);
+    struct smc_key *entry = find(name, 1);
     if (!entry)
         return;
     memcpy(entry->bytes, buffer, length);
     entry->len = length;
+}
+
+static void store(void)
+{
+    put(key);
     if (key[0] == 'F' && key[2] == 'M' && key[3] == 'n') {
         char actual[4] = { 'F', key[1], 'A', 'c' };
-        struct smc_key *fan = find(actual, 1);
-        if (fan) {
-            memcpy(fan->bytes, buffer, length);
-            fan->len = length;
-        }
+        put(actual);
     }
 }
 
