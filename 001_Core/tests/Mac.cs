@@ -28,11 +28,11 @@ namespace Core.Tests
         /// with bits set outside them.
         /// </summary>
         public static void Setup(string model = "MacBookPro5,1", string manufacturer = "Apple Inc.", int family = 6,
-            string msr = "80A60001 00280000", string gpus = Gpu + "=52,30,105")
+            string msr = "80A60001 00280000", string gpus = Gpu + "=52,30,105", int cores = 2)
         {
             Set("WMI_Win32_ComputerSystem", "Model=" + model + ";Manufacturer=" + manufacturer);
             Set("WMI_Win32_Processor", "ProcessorId=BFEBFBFF0001067A;Manufacturer=GenuineIntel;Name=" + Cpu
-                + ";Caption=Intel64 Family 6 Model 23 Stepping 10;Architecture=9;Family=" + family + ";NumberOfCores=2");
+                + ";Caption=Intel64 Family 6 Model 23 Stepping 10;Architecture=9;Family=" + family + ";NumberOfCores=" + cores);
             Set("WMI_Win32_Battery", "BatteryStatus=2");
             Set("MSR_19C", msr);
             Set("NVAPI_GPUS", gpus);

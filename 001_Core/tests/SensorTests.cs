@@ -36,5 +36,16 @@ namespace Core.Tests
 
             Assert.Equal(new float[] { 20, 50 }, Temperatures(pc.Processors[0]));
         }
+
+        [Fact]
+        public void EachCoreIsReadOnItsOwnProcessor()
+        {
+            Mac.Setup(cores: 4, msr: "00260000 00280000 002A0000 002C0000");
+            MacComputer pc = new TemperatureControler().GetPC();
+
+            pc.ReadSensors();
+
+            Assert.Equal(new float[] { 62, 60, 58, 56 }, Temperatures(pc.Processors[0]));
+        }
     }
 }

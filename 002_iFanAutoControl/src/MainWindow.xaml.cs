@@ -171,6 +171,7 @@ namespace iFanAutoControl
         void contextMenuShowMsg_Click(object sender, EventArgs e)
         {
             this.quitRequested = true;
+            this.notifyIcon.Dispose();
             base.Close();
         }
 
@@ -232,7 +233,7 @@ namespace iFanAutoControl
             }
 
             // Tendency
-            this.DrawTendence(this.info["Fans RPM AVG"], System.Convert.ToInt32(this.MaxSpeed.Content), this.tendency);
+            this.DrawTendence(this.info["Fans RPM AVG"], System.Convert.ToInt32(System.Convert.ToSingle(this.MaxSpeed.Content)), this.tendency);
 
             // Graph Temperature and percent
             this.DrawBars(this.info);
@@ -362,7 +363,7 @@ namespace iFanAutoControl
 
                     // Rectangle Background
                     Rectangle backgroundRectangle = new Rectangle();
-                    backgroundRectangle.Fill = new SolidColorBrush(Color.FromScRgb(255, 178, 178, 178));
+                    backgroundRectangle.Fill = new SolidColorBrush(Color.FromArgb(255, 178, 178, 178));
                     backgroundRectangle.Stroke = new SolidColorBrush(Colors.Black);
                     backgroundRectangle.Height = 17;
                     backgroundRectangle.Width = 275;

@@ -14,6 +14,10 @@ namespace Core.Software
         /// </summary>
         private float[] temperatures;
         private int lastTemp;
+        /// <summary>
+        /// The fixed speed last written; 0 after automatic control.
+        /// </summary>
+        private int fixedRpm;
 
         #region Constructors
 
@@ -37,6 +41,7 @@ namespace Core.Software
                 int totalFan = 0;
 
                 ReadSensors();
+                fixedRpm = 0;
 
                 foreach (var p in pc.Processors)
                 {
@@ -174,9 +179,9 @@ namespace Core.Software
                 info["1" + "," + "Temp AVG"] = cpuTotalTemp;
                 info["Fans RPM AVG"] = fanTotalRPM;
 
-                // The fixed speed is written only once, while lastTemp is 0; lastTemp is then set
-                // to 1 so later calls just report values.
-                if (lastTemp == 0)
+                // The fixed speed is written once, on the first call at that speed since automatic
+                // control or another speed; later calls at the same speed just report values.
+                if (fixedRpm != rpm)
                 {
                     foreach (var fan in pc.Fans)
                     {
@@ -188,7 +193,7 @@ namespace Core.Software
                         }
                     }
 
-                    lastTemp = 1;
+                    fixedRpm = rpm;
                 }
             }
         }

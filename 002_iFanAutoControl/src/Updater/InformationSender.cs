@@ -27,11 +27,11 @@ namespace iFanAutoControl.Updater
 				// first processor's model, and the compatibility flag.
 				String path = "?register=info&1={0}&2={1}&3={2}&4={3}&5={4}";
 				path = String.Format(path,
-										WebUtility.HtmlEncode(pc.Model.Name),
-										WebUtility.HtmlEncode(pc.OperatingSystem.Name),
-										WebUtility.HtmlEncode("nvidia"),
-										WebUtility.HtmlEncode(pc.Processors[0].Model.Name),
-										WebUtility.HtmlEncode(this.CheckCompatibility()));
+										WebUtility.UrlEncode(pc.Model.Name),
+										WebUtility.UrlEncode(pc.OperatingSystem.Name),
+										WebUtility.UrlEncode("nvidia"),
+										WebUtility.UrlEncode(pc.Processors[0].Model.Name),
+										WebUtility.UrlEncode(this.CheckCompatibility()));
 
 				WebClient client = new WebClient();
 				client.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");

@@ -50,13 +50,14 @@ namespace Core.Hardware.Sensor
             {
                 UInt32 eax = 0;
                 UInt32 edx = 0;
-                // ID is used as the thread affinity mask, so core ID 1 selects the first logical
-                // processor, 2 the second and so on.
-                lib.RdmsrTx(Adress, ref eax, ref edx, (UIntPtr)ID);
-
-                // Bits 22..16 hold the distance below the limit. Example: range 100 and a reading
-                // of 38 gives 62 degrees.
-                Value = (int)param - ((eax & 0x007F0000) >> 16);
+                // The thread affinity mask has bit ID - 1 set, so core ID 1 selects the first
+                // logical processor, 2 the second and so on. A failed read leaves Value as before.
+                if (lib.RdmsrTx(Adress, ref eax, ref edx, (UIntPtr)(1u << (ID - 1))) != 0)
+                {
+                    // Bits 22..16 hold the distance below the limit. Example: range 100 and a
+                    // reading of 38 gives 62 degrees.
+                    Value = (int)param - ((eax & 0x007F0000) >> 16);
+                }
             }
         }
     }
