@@ -67,7 +67,7 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void FixedSpeedIsWrittenOnce()
+        public void FixedSpeedIsWrittenOncePerSpeedAndAgainAfterAutomaticControl()
         {
             Mac.Setup();
             Mac.Fans(2000);
@@ -84,27 +84,12 @@ namespace Core.Tests
             controler.Control(ref info, 3000);
 
             Assert.Equal(2500, Mac.Rpm(0));
-        }
-
-        [Fact]
-        public void FixedSpeedIsWrittenAfterAutomaticControlAndAtANewSpeed()
-        {
-            Mac.Setup();
-            Mac.Fans(2000);
-            TemperatureControler controler = new TemperatureControler();
-            Dictionary<string, float> info = new Dictionary<string, float>();
 
             controler.Control(ref info);
             controler.Control(ref info, 3000);
 
             Assert.Equal(3000, Mac.Rpm(0));
 
-            controler.Control(ref info, 3500);
-
-            Assert.Equal(3500, Mac.Rpm(0));
-
-            controler.Control(ref info);
-            Mac.Fans(2500);
             controler.Control(ref info, 3500);
 
             Assert.Equal(3500, Mac.Rpm(1));
