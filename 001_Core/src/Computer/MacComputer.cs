@@ -97,23 +97,23 @@ namespace Core.Computer
             // limits 1800 and 5400. An unknown family leaves Fans empty.
             if (Resource.MacsModels.ResourceManager.GetString(Model.GetNameWitdOutVesion()) != null)
             {           
-                string[] models = Resource.MacsModels.ResourceManager.GetString(Model.GetNameWitdOutVesion()).Split(';');
+                string[] fanEntries = Resource.MacsModels.ResourceManager.GetString(Model.GetNameWitdOutVesion()).Split(';');
 
                 string[] valuesFan;
 
-                Hardware.Fan.Fan fania;
+                Hardware.Fan.Fan fan;
 
-                foreach (string CaracFan in models)
+                foreach (string fanEntry in fanEntries)
                 {
-                    valuesFan = CaracFan.Split(':');
+                    valuesFan = fanEntry.Split(':');
 
-                    fania = new Hardware.Fan.Fan();
-                    fania.Name = valuesFan[0];
-                    fania.ID = int.Parse(valuesFan[1]);
-                    fania.Min = int.Parse(valuesFan[2]);
-                    fania.Max = int.Parse(valuesFan[3]);
+                    fan = new Hardware.Fan.Fan();
+                    fan.Name = valuesFan[0];
+                    fan.ID = int.Parse(valuesFan[1]);
+                    fan.Min = int.Parse(valuesFan[2]);
+                    fan.Max = int.Parse(valuesFan[3]);
 
-                    Fans.Add(fania);
+                    Fans.Add(fan);
                 }
             }
         }
@@ -208,9 +208,9 @@ namespace Core.Computer
                 p.ReadSensors();
             }
 
-            foreach (var fanNvidia in Fans)
+            foreach (var fan in Fans)
             {
-                fanNvidia.ReadRPM();
+                fan.ReadRPM();
             }
         }
     }

@@ -92,17 +92,17 @@ namespace Core.Software
                 // averages.
                 if (lastTemp == temperatures.Length)
                 {
-                    float averageinsteadof5Time = temperatures.Sum() / temperatures.Length;
+                    float averageOf5Times = temperatures.Sum() / temperatures.Length;
 
                     foreach (var fan in pc.Fans)
                     {
                         // The average is cut to whole degrees, so any value from 45.0 to 45.99
                         // leaves the fans alone.
-                        if ((int)averageinsteadof5Time == 45)
+                        if ((int)averageOf5Times == 45)
                         {
                             //Don't need to change anithing
                         }
-                        else if ((int)averageinsteadof5Time > 45)
+                        else if ((int)averageOf5Times > 45)
                         {
                             info["Tendency"] = 1;
                             //Need to incrase the fan speed

@@ -37,7 +37,7 @@ namespace Core.Hardware.IO
                                    {'F','2','A','c'},
 				                              {'F','3','A','c'}};
         //fan speed control key
-        private int[,] FAN_WHITE_KEY = new int[,]{{'F','0','M','n'},
+        private int[,] FAN_WRITE_KEY = new int[,]{{'F','0','M','n'},
                                    {'F','1','M','n'},
                                    {'F','2','M','n'},
                                    {'F','3','M','n'}};
@@ -170,7 +170,7 @@ namespace Core.Hardware.IO
             buffer[0] = (fan_speed >> 8);
             buffer[1] = fan_speed & 0xff;
 
-            applesmc_write_key(fanNumber, ref FAN_WHITE_KEY, 2, ref buffer);
+            applesmc_write_key(fanNumber, ref FAN_WRITE_KEY, 2, ref buffer);
         }
 
         /*
