@@ -39,11 +39,9 @@ namespace Core.Computer
 
             foreach (ManagementObject mj in MOS.Get())
             {
-                Hardware.Processor.Processor p = null;
-
                 // Every WMI processor is treated as Intel whatever its manufacturer says, so its
                 // sensors read Intel thermal registers.
-                p = new Intel();
+                Hardware.Processor.Processor p = new Intel();
 
                 p.ID = mj["ProcessorId"].ToString();
                 p.Manufacture.Name = mj["Manufacturer"].ToString();

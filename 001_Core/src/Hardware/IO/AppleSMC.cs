@@ -118,7 +118,7 @@ namespace Core.Hardware.IO
 
             // The two bytes form a big-endian value in quarter-RPM units. Example: bytes 0x17 and
             // 0x70 give (23*256+112)/4 = 1500 RPM.
-            fan_speed[0] = (float)(((float)fan_speed[0] * 256 + fan_speed[1]) / 4);
+            fan_speed[0] = (fan_speed[0] * 256 + fan_speed[1]) / 4;
 
             return fan_speed[0];
         }
@@ -204,9 +204,8 @@ namespace Core.Hardware.IO
         public int FansNumber()
         {
             float[] buffer = new float[1];
-            int len = 1;
 
-            applesmc_read_key(0, ref FAN_NUM, len, ref buffer);
+            applesmc_read_key(0, ref FAN_NUM, 1, ref buffer);
 
             return (int)buffer[0];
         }

@@ -22,11 +22,9 @@ namespace Core.Hardware.Processor.CPU.Intel
 
         public override void SetProcessorInformation()
         {
-            int family = Familly;
-
             // Family 15 takes 90 as the reference temperature, every other family 100; the sensor
             // value is this minus the MSR offset.
-            switch(family)
+            switch(Familly)
             {
                 case 15:
                     totalTempRange = 90;

@@ -23,8 +23,6 @@ namespace Core.Hardware.Video.GPU.NVidia
             // temperatures.
             for (int i = 0; i < NVAPI.GetPhyGpuCount(); i++)
             {
-                string name = NVAPI.GetGpuName(i);
-
                 ProcessorCore core = new ProcessorCore();
                 core.ID = i;
 
