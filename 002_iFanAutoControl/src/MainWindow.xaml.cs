@@ -20,8 +20,8 @@ namespace iFanAutoControl
     {
         private UpdateSotware updater;
         private TemperatureControler controler;
-        private ProcessStartInfo procFormsBuilderStartInfo;
-        private Process procFormsBuilder;
+        private ProcessStartInfo browserStartInfo;
+        private Process browserProcess;
         private Winform.Timer timer;
         private Winform.NotifyIcon notifyIcon;
         private Dictionary<String, float> info;
@@ -42,8 +42,8 @@ namespace iFanAutoControl
             this.updaterWorker.RunWorkerAsync();
 
 			float MaxSpeedAux = 0f;
-			this.procFormsBuilderStartInfo = new ProcessStartInfo();
-			this.procFormsBuilder = new Process();
+			this.browserStartInfo = new ProcessStartInfo();
+			this.browserProcess = new Process();
 			this.info = new Dictionary<String, float>();
 			this.controler = new TemperatureControler();
 
@@ -156,7 +156,7 @@ namespace iFanAutoControl
             Winform.ToolStripMenuItem item = new Winform.ToolStripMenuItem();
             item.Name = "Quit this Application";
             item.Text = "Quit";
-            item.Click += new EventHandler(this.contextMenuShowMsg_Click);
+            item.Click += new EventHandler(this.contextMenuQuit_Click);
 
             Winform.ContextMenuStrip contextMenuStrip = new Winform.ContextMenuStrip();
             contextMenuStrip.Items.Add(item);
@@ -168,7 +168,7 @@ namespace iFanAutoControl
             this.notifyIcon.Icon = Properties.Resources.iFanAutoControl;
         }
 
-        void contextMenuShowMsg_Click(object sender, EventArgs e)
+        void contextMenuQuit_Click(object sender, EventArgs e)
         {
             this.quitRequested = true;
             this.notifyIcon.Dispose();
@@ -291,7 +291,7 @@ namespace iFanAutoControl
                 {
                     // Colour index i counts only sensor keys, so legend colours line up with the
                     // bars drawn in DrawBars over the same dictionary order.
-                    this.Devices.Children.Add(this.GetDiveceElement(aux[1], i));
+                    this.Devices.Children.Add(this.GetDeviceElement(aux[1], i));
                     i++;
                 }
             }
@@ -382,7 +382,7 @@ namespace iFanAutoControl
             }
         }
 
-        public UIElement GetDiveceElement(String name, int number)
+        public UIElement GetDeviceElement(String name, int number)
         {
             StackPanel sp = new StackPanel();
             sp.Orientation = Orientation.Horizontal;
@@ -455,10 +455,10 @@ namespace iFanAutoControl
             {
                 return;
             }
-            this.procFormsBuilderStartInfo.FileName = downloadUri.AbsoluteUri;
-            this.procFormsBuilderStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
-            this.procFormsBuilder.StartInfo = this.procFormsBuilderStartInfo;
-            this.procFormsBuilder.Start();
+            this.browserStartInfo.FileName = downloadUri.AbsoluteUri;
+            this.browserStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
+            this.browserProcess.StartInfo = this.browserStartInfo;
+            this.browserProcess.Start();
         }
 
         private void Hyperlink_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -486,18 +486,18 @@ namespace iFanAutoControl
 
         private void Feedback_Click(object sender, RoutedEventArgs e)
         {
-            this.procFormsBuilderStartInfo.FileName = "http://sourceforge.net/tracker/?func=add&group_id=396614&atid=1645597";
-            this.procFormsBuilderStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
-            this.procFormsBuilder.StartInfo = this.procFormsBuilderStartInfo;
-            this.procFormsBuilder.Start();
+            this.browserStartInfo.FileName = "http://sourceforge.net/tracker/?func=add&group_id=396614&atid=1645597";
+            this.browserStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
+            this.browserProcess.StartInfo = this.browserStartInfo;
+            this.browserProcess.Start();
         }
 
         private void iFanAutoControlSite_Click(object sender, RoutedEventArgs e)
         {
-            this.procFormsBuilderStartInfo.FileName = "http://sourceforge.net/projects/ifanautocontrol/";
-            this.procFormsBuilderStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
-            this.procFormsBuilder.StartInfo = this.procFormsBuilderStartInfo;
-            this.procFormsBuilder.Start();
+            this.browserStartInfo.FileName = "http://sourceforge.net/projects/ifanautocontrol/";
+            this.browserStartInfo.WindowStyle = ProcessWindowStyle.Maximized;
+            this.browserProcess.StartInfo = this.browserStartInfo;
+            this.browserProcess.Start();
         }
 
         protected override void OnClosing(CancelEventArgs e)

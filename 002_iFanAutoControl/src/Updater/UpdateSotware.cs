@@ -12,7 +12,7 @@ namespace iFanAutoControl.Updater
 		/// Feed of the project's newest files, sorted by modification time descending, so the first
 		/// item is taken as the latest release.
 		/// </summary>
-		private String rrsURI = "https://sourceforge.net/api/file/index/project-id/396614/mtime/desc/limit/20/rss";
+		private String rssURI = "https://sourceforge.net/api/file/index/project-id/396614/mtime/desc/limit/20/rss";
 		private XmlTextReader rssReader;
 		private XmlDocument rssDoc;
 		private XmlNode current_item;
@@ -29,7 +29,7 @@ namespace iFanAutoControl.Updater
 
 			try
 			{
-				rssReader = new XmlTextReader(rrsURI);
+				rssReader = new XmlTextReader(rssURI);
 				rssReader.DtdProcessing = DtdProcessing.Ignore;
 				rssDoc.Load(rssReader);
 
