@@ -215,9 +215,8 @@ namespace iFanAutoControl
             this.controler.GetPC().Battery.ReadSensor();
             if (this.controler.GetPC().Battery.BatteryStatus == BatteryStatus.Unknow)
             {
-                // When the battery state reads as unknown, Control is given a 3000 delay before
-                // sensors are read; the tick blocks the UI thread for that time.
-                this.controler.Control(ref this.info, 3000); // The temperatures are readed after this time
+                // When the battery state reads as unknown, the fans are held at 3000 RPM.
+                this.controler.Control(ref this.info, 3000);
             }
             else
             {
@@ -366,7 +365,7 @@ namespace iFanAutoControl
                     backgroundRectangle.Fill = new SolidColorBrush(Color.FromArgb(255, 178, 178, 178));
                     backgroundRectangle.Stroke = new SolidColorBrush(Colors.Black);
                     backgroundRectangle.Height = 17;
-                    backgroundRectangle.Width = 275;
+                    backgroundRectangle.Width = maxLenght;
                     backgroundRectangle.Margin = new Thickness(5, top - 1, 5, top + 1);
 
                     // Each sensor row takes 25 px; the 230 px canvas fits about nine rows.
@@ -398,7 +397,7 @@ namespace iFanAutoControl
             text.FontSize = 11;
             text.Margin = new Thickness(3, 0, 0, 0);
             text.TextWrapping = System.Windows.TextWrapping.Wrap;
-            text.Foreground = (new SolidColorBrush(Color.FromRgb((byte)178, (byte)184, (byte)70)));
+            text.Foreground = new SolidColorBrush(Color.FromRgb(178, 184, 70));
 
             sp.Children.Add(rectangle);
             sp.Children.Add(text);

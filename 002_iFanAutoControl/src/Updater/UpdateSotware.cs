@@ -52,7 +52,7 @@ namespace iFanAutoControl.Updater
 					// A newer version is assumed whenever the feed title differs from the
 					// configured version, compared case-insensitively; any difference, including
 					// an older title, counts as new.
-					return String.Compare(item_title.InnerText, ConfigurationManager.AppSettings["Version"], true) != 0 ? true : false;
+					return String.Compare(item_title.InnerText, ConfigurationManager.AppSettings["Version"], true) != 0;
 				}
 
 			}
